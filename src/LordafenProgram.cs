@@ -28,7 +28,7 @@ namespace qualeno
                     Crc32 CRC32 = new Crc32();
                     String hash = String.Empty;
 
-                    using (FileStream fs = File.Open(bejovalyagfajl, FileMode.Open))
+                    using (FileStream fs = File.Open(bejovalyagfajl, FileMode.Open, FileAccess.Read, FileShare.Read))
                         foreach (byte b in CRC32.ComputeHash(fs)) 
                             hash += b.ToString("x2").ToLower();
 

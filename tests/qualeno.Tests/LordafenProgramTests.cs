@@ -19,18 +19,21 @@ namespace qualeno.Tests
             return dir;
         }
 
-        private static string RunOnFile(string content, string mode)
+        // heldOpen: this process keeps the input open for reading while the program runs.
+        private static string RunOnFile(string content, string mode, bool heldOpen = false)
         {
             string dir = Directory.CreateTempSubdirectory("qualeno-in").FullName;
             string input = Path.Combine(dir, "in.txt");
             File.WriteAllText(input, content);
-            return File.ReadAllText(Path.Combine(Run(input, mode, "out.txt"), "out.txt"));
+            using (heldOpen ? File.OpenRead(input) : null)
+                return File.ReadAllText(Path.Combine(Run(input, mode, "out.txt"), "out.txt"));
         }
 
         [Fact]
         public void Crc32ModeWritesLowerCaseHexAndTakesTheModeWordCaseBlind()
         {
             Assert.Equal("cbf43926", RunOnFile("123456789", "crc32"));
+            Assert.Equal("cbf43926", RunOnFile("123456789", "CRC32", heldOpen: true));
         }
 
         [Fact]
