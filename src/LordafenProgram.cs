@@ -16,9 +16,9 @@ namespace qualeno
                 string sadatbejov = "";
                 string sakulcs = "";
                 string cel = "";
-                if (args.Length != 0) sadatbejov = args[0].ToString();
-                if (args.Length > 1) sakulcs = args[1].ToString();
-                if (args.Length > 2) cel = args[2].ToString();
+                if (args.Length != 0) sadatbejov = args[0];
+                if (args.Length > 1) sakulcs = args[1];
+                if (args.Length > 2) cel = args[2];
 
 
                 if (sakulcs.ToUpper() == "CRC32")
@@ -30,14 +30,14 @@ namespace qualeno
 
                     using (FileStream fs = File.Open(bejovalyagfajl, FileMode.Open, FileAccess.Read, FileShare.Read))
                         foreach (byte b in CRC32.ComputeHash(fs)) 
-                            hash += b.ToString("x2").ToLower();
+                            hash += b.ToString("x2");
 
                     FileStream sfl;
                     StreamWriter sw;
                     sfl = new FileStream(kimenetifajl,
                     FileMode.Create, FileAccess.Write, FileShare.None);
                     sw = new StreamWriter(sfl);
-                    sw.Write(hash.ToString());
+                    sw.Write(hash);
                     sw.Close();
                     sfl.Close();
                 }
@@ -51,7 +51,7 @@ namespace qualeno
                         try { forrasfájltartalma = File.ReadAllText(sadatbejov); } catch { forrasfájltartalma = ""; }
                         using (var sha3Hash = Sha3.Sha3512())
                         {
-                            var digestValue = sha3Hash.ComputeHash(System.Text.Encoding.UTF8.GetBytes(forrasfájltartalma));
+                            var digestValue = sha3Hash.ComputeHash(Encoding.UTF8.GetBytes(forrasfájltartalma));
                             var stringBuilder = new StringBuilder(digestValue.Length * 2);
                             foreach (var number in digestValue)
                             {
@@ -67,7 +67,7 @@ namespace qualeno
                         sfl = new FileStream(kimenetifajl,
                         FileMode.Create, FileAccess.Write, FileShare.None);
                         sw = new StreamWriter(sfl);
-                        sw.Write(shahash.ToString());
+                        sw.Write(shahash);
                         sw.Close();
                         sfl.Close();
                     }
@@ -103,7 +103,7 @@ namespace qualeno
 
                     sw2.WriteLine(DateTime.Now.ToString());
                     sw2.WriteLine("==============================================");
-                    sw2.WriteLine(ex.Message.ToString());
+                    sw2.WriteLine(ex.Message);
                     sw2.WriteLine("----------");
                     sw2.WriteLine(ex.Source.ToString());
                     sw2.WriteLine("----------");
