@@ -23,18 +23,16 @@ namespace qualeno
 
                 if (sakulcs.ToUpper() == "CRC32")
                 {
-                    string bejovalyagfajl = sadatbejov;
-                    string kimenetifajl = cel;
                     Crc32 CRC32 = new Crc32();
                     String hash = String.Empty;
 
-                    using (FileStream fs = File.Open(bejovalyagfajl, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    using (FileStream fs = File.Open(sadatbejov, FileMode.Open, FileAccess.Read, FileShare.Read))
                         foreach (byte b in CRC32.ComputeHash(fs)) 
                             hash += b.ToString("x2");
 
                     FileStream sfl;
                     StreamWriter sw;
-                    sfl = new FileStream(kimenetifajl,
+                    sfl = new FileStream(cel,
                     FileMode.Create, FileAccess.Write, FileShare.None);
                     sw = new StreamWriter(sfl);
                     sw.Write(hash);
@@ -45,7 +43,6 @@ namespace qualeno
                 {
                     if (sakulcs.ToUpper() == "SHA3512")
                     {
-                        string kimenetifajl = cel;
                         string shahash = "";
                         string forrasfájltartalma = "";
                         try { forrasfájltartalma = File.ReadAllText(sadatbejov); } catch { forrasfájltartalma = ""; }
@@ -64,7 +61,7 @@ namespace qualeno
                         //--- FÁJLBA ÍRJA
                         FileStream sfl;
                         StreamWriter sw;
-                        sfl = new FileStream(kimenetifajl,
+                        sfl = new FileStream(cel,
                         FileMode.Create, FileAccess.Write, FileShare.None);
                         sw = new StreamWriter(sfl);
                         sw.Write(shahash);
@@ -73,14 +70,10 @@ namespace qualeno
                     }
                     else
                     {
-                        string toDecrypt = sadatbejov;
-                        string forráskulcs = sakulcs;
-                        string FájlÚtvonal = cel;
-                        byte[] RawData = Convert.FromBase64String(toDecrypt);
-                        string visszafejtettrési = Decrypt(toDecrypt, forráskulcs);
+                        string visszafejtettrési = Decrypt(sadatbejov, sakulcs);
                         FileStream sfl;
                         StreamWriter sw;
-                        sfl = new FileStream(FájlÚtvonal,
+                        sfl = new FileStream(cel,
                         FileMode.Create, FileAccess.Write, FileShare.None);
                         sw = new StreamWriter(sfl);
                         sw.Write(visszafejtettrési);
