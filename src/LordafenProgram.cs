@@ -70,13 +70,13 @@ namespace qualeno
                     }
                     else
                     {
-                        string visszafejtettrési = Decrypt(sadatbejov, sakulcs);
+                        string visszafejtettszöveg = Decrypt(sadatbejov, sakulcs);
                         FileStream sfl;
                         StreamWriter sw;
                         sfl = new FileStream(cel,
                         FileMode.Create, FileAccess.Write, FileShare.None);
                         sw = new StreamWriter(sfl);
-                        sw.Write(visszafejtettrési);
+                        sw.Write(visszafejtettszöveg);
                         sw.Close();
                         sfl.Close();
                     }
