@@ -149,11 +149,12 @@ namespace qualeno
                 this.seed = this.hash = seed;
             }
 
-            #endregion
             public Crc32()
                 : this(DefaultPolynomial, DefaultSeed)
             {
             }
+
+            #endregion
 
             #region Public Methods
 
